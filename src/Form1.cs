@@ -108,11 +108,19 @@ namespace PororoCustomPlayer
 
             // The player draws into the panel's native window, so the handle is attached only once
             // it exists; playback started before then has no surface yet.
+            // On Linux (Mono) the handle is an X11 window and goes to XWindow; elsewhere it is an HWND.
             videoPanel.HandleCreated += (s, e) =>
             {
                 if (_mediaPlayer != null)
                 {
-                    _mediaPlayer.Hwnd = videoPanel.Handle;
+                    if (Environment.OSVersion.Platform == PlatformID.Unix)
+                    {
+                        _mediaPlayer.XWindow = (uint)videoPanel.Handle;
+                    }
+                    else
+                    {
+                        _mediaPlayer.Hwnd = videoPanel.Handle;
+                    }
                 }
             };
 
