@@ -43,9 +43,10 @@ namespace PororoCustomPlayer
                 // Strips quote characters a shell or file association may leave around the path;
                 // only the first argument is used, the rest are ignored.
                 currentVideoPath = args[0].Trim('"', '\'');
+                // Played once the form loads, when the panel's handle exists and is attached to the player.
                 if (File.Exists(currentVideoPath))
                 {
-                    LoadAndPlayVideo(currentVideoPath);
+                    this.Load += (s, e) => LoadAndPlayVideo(currentVideoPath);
                 }
             }
         }
@@ -124,6 +125,13 @@ namespace PororoCustomPlayer
                 }
             };
 
+            this.FormClosed += (s, e) =>
+            {
+                _mediaPlayer?.Stop();
+                _mediaPlayer?.Dispose();
+                _libVLC?.Dispose();
+            };
+
             this.AllowDrop = true;
             this.DragEnter += Form1_DragEnter;
             this.DragDrop += Form1_DragDrop;
@@ -142,7 +150,8 @@ namespace PororoCustomPlayer
 
                 // LibVLC takes a URI, so a relative path is made absolute first; "clip.mp4"
                 // becomes a file URI under the current directory.
-                Media media = new Media(_libVLC, new Uri(Path.GetFullPath(path)));
+                // The player keeps its own reference, so the wrapper is released when this method returns.
+                using Media media = new Media(_libVLC, new Uri(Path.GetFullPath(path)));
                 _mediaPlayer.Play(media);
             }
         }

@@ -36,7 +36,10 @@ namespace PororoCustomPlayer.Tests
             Assert.Equal(Prompt, Title(missing).Text);
             Assert.Null(Player(missing).Media);
 
-            AssertPlaysClip(Show(new Form1(new[] { "\"" + Clip + "\"" })));
+            // Nothing plays before the window is shown, else LibVLC opens a window of its own.
+            Form1 form = new Form1(new[] { "\"" + Clip + "\"" });
+            Assert.Null(Player(form).Media);
+            AssertPlaysClip(Show(form));
         }
 
         [Fact]
